@@ -22,9 +22,9 @@ public class LuaFramework_ThreadManagerWrap
 			// colon syntax.
 			ToLua.CheckArgsCount(L, 3);
 			LuaFramework.ThreadManager threadManager = (LuaFramework.ThreadManager)ToLua.CheckObject<LuaFramework.ThreadManager>(L, 1);
-			ThreadEvent arg = (ThreadEvent)ToLua.CheckObject<ThreadEvent>(L, 2);
-			Action<NotiData> arg2 = (Action<NotiData>)ToLua.CheckDelegate<Action<NotiData>>(L, 3);
-			threadManager.AddEvent(arg, arg2);
+			ThreadEvent ev = (ThreadEvent)ToLua.CheckObject<ThreadEvent>(L, 2);
+			Action<NotiData> func = (Action<NotiData>)ToLua.CheckDelegate<Action<NotiData>>(L, 3);
+			threadManager.AddEvent(ev, func);
 			// Zero tells Lua that no return value was pushed.
 			result = 0;
 		}

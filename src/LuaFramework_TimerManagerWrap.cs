@@ -27,12 +27,12 @@ public class LuaFramework_TimerManagerWrap
 			// without colon syntax shifts them and fails these checks.
 			ToLua.CheckArgsCount(L, 4);
 			LuaFramework.TimerManager timerManager = (LuaFramework.TimerManager)ToLua.CheckObject<LuaFramework.TimerManager>(L, 1);
-			string arg = ToLua.CheckString(L, 2);
-			LuaFunction arg2 = ToLua.CheckLuaFunction(L, 3);
+			string name = ToLua.CheckString(L, 2);
+			LuaFunction func = ToLua.CheckLuaFunction(L, 3);
 			// Lua numbers arrive as double, and the cast to float loses precision on very large or
 			// very fine values.
-			float num = (float)LuaDLL.luaL_checknumber(L, 4);
-			timerManager.AddTimer(arg, arg2, num);
+			float interval = (float)LuaDLL.luaL_checknumber(L, 4);
+			timerManager.AddTimer(name, func, interval);
 			result = 0;
 		}
 		catch (Exception e)
@@ -52,8 +52,8 @@ public class LuaFramework_TimerManagerWrap
 		{
 			ToLua.CheckArgsCount(L, 2);
 			LuaFramework.TimerManager timerManager = (LuaFramework.TimerManager)ToLua.CheckObject<LuaFramework.TimerManager>(L, 1);
-			string arg = ToLua.CheckString(L, 2);
-			timerManager.RemoveTimer(arg);
+			string name = ToLua.CheckString(L, 2);
+			timerManager.RemoveTimer(name);
 			result = 0;
 		}
 		catch (Exception e)
@@ -71,8 +71,8 @@ public class LuaFramework_TimerManagerWrap
 		{
 			ToLua.CheckArgsCount(L, 2);
 			LuaFramework.TimerManager timerManager = (LuaFramework.TimerManager)ToLua.CheckObject<LuaFramework.TimerManager>(L, 1);
-			string arg = ToLua.CheckString(L, 2);
-			timerManager.StopTimer(arg);
+			string name = ToLua.CheckString(L, 2);
+			timerManager.StopTimer(name);
 			result = 0;
 		}
 		catch (Exception e)
@@ -90,8 +90,8 @@ public class LuaFramework_TimerManagerWrap
 		{
 			ToLua.CheckArgsCount(L, 2);
 			LuaFramework.TimerManager timerManager = (LuaFramework.TimerManager)ToLua.CheckObject<LuaFramework.TimerManager>(L, 1);
-			string arg = ToLua.CheckString(L, 2);
-			timerManager.StartTimer(arg);
+			string name = ToLua.CheckString(L, 2);
+			timerManager.StartTimer(name);
 			result = 0;
 		}
 		catch (Exception e)
