@@ -46,8 +46,7 @@ public class LuaFramework_ThreadManagerWrap
 			// nil; Unity's overloaded == then also treats a destroyed object as equal to null.
 			UnityEngine.Object lhs = (UnityEngine.Object)ToLua.ToObject(L, 1);
 			UnityEngine.Object rhs = (UnityEngine.Object)ToLua.ToObject(L, 2);
-			bool b = lhs == rhs;
-			LuaDLL.lua_pushboolean(L, b);
+			LuaDLL.lua_pushboolean(L, lhs == rhs);
 			result = 1;
 		}
 		catch (Exception e)

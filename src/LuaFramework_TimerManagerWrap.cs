@@ -112,8 +112,7 @@ public class LuaFramework_TimerManagerWrap
 			// nil.
 			UnityEngine.Object lhs = (UnityEngine.Object)ToLua.ToObject(L, 1);
 			UnityEngine.Object rhs = (UnityEngine.Object)ToLua.ToObject(L, 2);
-			bool b = lhs == rhs;
-			LuaDLL.lua_pushboolean(L, b);
+			LuaDLL.lua_pushboolean(L, lhs == rhs);
 			// One boolean is pushed, so Lua receives one return value.
 			result = 1;
 		}
